@@ -523,7 +523,7 @@ namespace clientserveur
                 // is the only destination the reply button uses.
                 int recv = newsock.ReceiveFrom(requeteUdp, ref clientEmetteurEndPoint);//attente block recu premier messages
                 
-                labelIpClientRequeteUdp.Text = "Message received from {0}:"+clientEmetteurEndPoint.ToString();
+                labelIpClientRequeteUdp.Text = "Message received from "+clientEmetteurEndPoint.ToString();
                 labelRequeteUdp.Text = "req:" + Encoding.ASCII.GetString(requeteUdp, 0, recv);
             }
 			catch(Exception ex) { MessageBox.Show( ex.Message  );  }
