@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -8,6 +9,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using System.Xml.Serialization;
 using clientserveur;
 using Xunit;
 
@@ -156,6 +158,38 @@ public class FormServeurTests : IDisposable
         l.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
         l.Start();
         l.Stop();
+    }
+
+    [Fact]
+    public void Tcp_reception_objet_affiche_la_case_et_garde_la_connexion()
+    {
+        using (var client = ConnecterTcp(PortLibre()))
+        {
+            var xml = new MemoryStream();
+            new XmlSerializer(typeof(Case)).Serialize(xml, new Case { ligne = 4, colonne = 7, EstUneMine = true, NbMinesVoisines = 2 });
+            client.GetStream().Write(xml.ToArray(), 0, (int)xml.Length);
+            Cliquer("buttonDeserialisation");
+            Assert.Equal("ligne=4 colonne=7 EstUneMine=True NbMinesVoisines=2", Texte("labelRequete"));
+
+            var mots = Encoding.ASCII.GetBytes("encore");
+            client.GetStream().Write(mots, 0, mots.Length);
+            Cliquer("buttonAttenteRequete");
+            Assert.Equal("requete=encore", Texte("labelRequete"));
+            Cliquer("buttonClose");
+        }
+    }
+
+    [Fact]
+    public void Tcp_reception_objet_d_un_texte_qui_n_est_pas_une_case_affiche_l_erreur()
+    {
+        using (var client = ConnecterTcp(PortLibre()))
+        {
+            var texte = Encoding.ASCII.GetBytes("pas une case");
+            client.GetStream().Write(texte, 0, texte.Length);
+            var attendu = Assert.Throws<InvalidOperationException>(() => new XmlSerializer(typeof(Case)).Deserialize(new MemoryStream(texte))).Message;
+            Assert.Equal(new[] { attendu }, Boites(() => Cliquer("buttonDeserialisation")));
+            Cliquer("buttonClose");
+        }
     }
 
     [Fact]

@@ -398,6 +398,7 @@ namespace clientserveur
 			this.buttonDeserialisation.TabIndex = 12;
 			this.buttonDeserialisation.Text = "reception objet";
 			this.buttonDeserialisation.UseVisualStyleBackColor = true;
+			this.buttonDeserialisation.Click += new System.EventHandler(this.buttonDeserialisation_Click);
 			// 
 			// FormServeur
 			// 
@@ -473,6 +474,19 @@ namespace clientserveur
                   // Only the first lus bytes are decoded, so no leftover bytes from the buffer
                   // appear in the text.
                   labelRequete.Text ="requete="+ System.Text.Encoding.ASCII.GetString(requete, 0, lus);
+			}
+			catch(Exception ex) { MessageBox.Show( ex.Message  );  }
+		}
+
+		private void buttonDeserialisation_Click(object sender, System.EventArgs e)
+		{
+			try
+			{
+                  // One Read, as for a request: the client sends a Case serialized as XML.
+                  int lus = str.Read(requete, 0, 1000);
+                  XmlSerializer serialiseur = new XmlSerializer(typeof(Case));
+                  Case recue = (Case)serialiseur.Deserialize(new System.IO.MemoryStream(requete, 0, lus));
+                  labelRequete.Text = "ligne=" + recue.ligne + " colonne=" + recue.colonne + " EstUneMine=" + recue.EstUneMine + " NbMinesVoisines=" + recue.NbMinesVoisines;
 			}
 			catch(Exception ex) { MessageBox.Show( ex.Message  );  }
 		}
