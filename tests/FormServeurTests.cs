@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Linq;
 using System.IO;
 using System.Net;
@@ -238,5 +239,30 @@ public class FormServeurTests : IDisposable
         Assert.Equal(new[] { Assert.Throws<FormatException>(() => Convert.ToInt32("")).Message },
             Boites(() => Cliquer("buttonDemarrageServeurUdp")));
         Assert.Null(Champ<Socket>("newsock"));
+    }
+
+    [Fact]
+    public void Discovery_affiche_la_reponse_de_l_appareil_ou_nothing_found()
+    {
+        // Points the setting at 127.0.0.1, as a user does in serveurTCP.exe.config.
+        var reglages = (ApplicationSettingsBase)typeof(FormServeur).Assembly.GetType("serveurTCP.Properties.Settings")
+            .GetProperty("Default", BindingFlags.Public | BindingFlags.Static).GetValue(null);
+        reglages["AdresseDiscovery"] = "127.0.0.1";
+        using (var appareil = new UdpClient(new IPEndPoint(IPAddress.Loopback, 68)))
+        {
+            appareil.Client.ReceiveTimeout = 5000;
+            var requete = Task.Run(() =>
+            {
+                var emetteur = new IPEndPoint(IPAddress.Any, 0);
+                var recu = appareil.Receive(ref emetteur);
+                appareil.Send(Encoding.ASCII.GetBytes("appareil-1"), 10, emetteur);
+                return recu;
+            });
+            Cliquer("button2");
+            Assert.Equal(Encoding.ASCII.GetBytes("DSCV\01"), requete.Result);
+            Assert.Equal("appareil-1", Texte("labelIpClientRequeteUdp"));
+        }
+        Cliquer("button2");
+        Assert.Equal("Nothing found", Texte("labelIpClientRequeteUdp"));
     }
 }

@@ -574,7 +574,7 @@ namespace clientserveur
                 // Without the broadcast option, sending to the broadcast address is refused by the
                 // socket.
                 socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Broadcast, true);
-                socket.SendTo(data, new IPEndPoint(IPAddress.Broadcast, 68)); //68 can be used as a client
+                socket.SendTo(data, new IPEndPoint(IPAddress.Parse(serveurTCP.Properties.Settings.Default.AdresseDiscovery), 68)); //68 can be used as a client
 
                 bool trouve = false;
                 // The socket is polled 10 times, 100 ms apart, so the window stays blocked for

@@ -16,5 +16,14 @@ namespace serveurTCP.Properties {
                 return defaultInstance;
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("255.255.255.255")]
+        public string AdresseDiscovery {
+            get {
+                return ((string)(this["AdresseDiscovery"]));
+            }
+        }
     }
 }
