@@ -34,6 +34,8 @@ public class FormServeurTests : IDisposable
 
     string Texte(string controle) { return Champ<Control>(controle).Text; }
 
+    static void Envoyer(TcpClient client, byte[] octets) { client.GetStream().Write(octets, 0, octets.Length); }
+
     static int PortLibre()
     {
         var l = new TcpListener(IPAddress.Loopback, 0);
@@ -122,8 +124,7 @@ public class FormServeurTests : IDisposable
     {
         using (var client = ConnecterTcp(PortLibre()))
         {
-            var mots = Encoding.ASCII.GetBytes("bonjour le serveur");
-            client.GetStream().Write(mots, 0, mots.Length);
+            Envoyer(client, Encoding.ASCII.GetBytes("bonjour le serveur"));
             Cliquer("buttonAttenteRequete");
             Assert.Equal("requete=bonjour le serveur", Texte("labelRequete"));
             Cliquer("buttonClose");
@@ -168,12 +169,11 @@ public class FormServeurTests : IDisposable
         {
             var xml = new MemoryStream();
             new XmlSerializer(typeof(Case)).Serialize(xml, new Case { ligne = 4, colonne = 7, EstUneMine = true, NbMinesVoisines = 2 });
-            client.GetStream().Write(xml.ToArray(), 0, (int)xml.Length);
+            Envoyer(client, xml.ToArray());
             Cliquer("buttonDeserialisation");
             Assert.Equal("ligne=4 colonne=7 EstUneMine=True NbMinesVoisines=2", Texte("labelRequete"));
 
-            var mots = Encoding.ASCII.GetBytes("encore");
-            client.GetStream().Write(mots, 0, mots.Length);
+            Envoyer(client, Encoding.ASCII.GetBytes("encore"));
             Cliquer("buttonAttenteRequete");
             Assert.Equal("requete=encore", Texte("labelRequete"));
             Cliquer("buttonClose");
@@ -186,7 +186,7 @@ public class FormServeurTests : IDisposable
         using (var client = ConnecterTcp(PortLibre()))
         {
             var texte = Encoding.ASCII.GetBytes("pas une case");
-            client.GetStream().Write(texte, 0, texte.Length);
+            Envoyer(client, texte);
             var attendu = Assert.Throws<InvalidOperationException>(() => new XmlSerializer(typeof(Case)).Deserialize(new MemoryStream(texte))).Message;
             Assert.Equal(new[] { attendu }, Boites(() => Cliquer("buttonDeserialisation")));
             Cliquer("buttonClose");
