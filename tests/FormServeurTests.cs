@@ -19,6 +19,13 @@ using Xunit;
 // must act during a click works from another thread.
 public class FormServeurTests : IDisposable
 {
+    // Set up as Program.Main does, before any form is created.
+    static FormServeurTests()
+    {
+        Application.EnableVisualStyles();
+        Application.SetCompatibleTextRenderingDefault(false);
+    }
+
     readonly FormServeur form = new FormServeur();
 
     public FormServeurTests() { form.Show(); }
