@@ -156,6 +156,8 @@ public class FormServeurTests : IDisposable
     [Fact]
     public void Tcp_arret_ferme_la_connexion_et_libere_le_port()
     {
+        // Before a start, stop shows the error in a box, as the other buttons do.
+        Assert.Equal(new[] { Assert.Throws<NullReferenceException>(() => ((object)null).ToString()).Message }, Boites(() => Cliquer("buttonClose")));
         int port = PortLibre();
         using (var client = ConnecterTcp(port))
         {
@@ -226,6 +228,8 @@ public class FormServeurTests : IDisposable
     [Fact]
     public void Udp_arret_libere_le_port()
     {
+        // Before a start, stop shows the error in a box, as the other buttons do.
+        Assert.Equal(new[] { Assert.Throws<NullReferenceException>(() => ((object)null).ToString()).Message }, Boites(() => Cliquer("buttonCloseUdp")));
         int port = PortLibre();
         using (RequeteUdp(port, "qui est la"))
             Cliquer("buttonCloseUdp");

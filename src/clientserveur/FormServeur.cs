@@ -494,11 +494,15 @@ namespace clientserveur
 
         private void buttonClose_Click(object sender, System.EventArgs e)
         {
+            try
+            {
             // The stream is closed first, then the client, then the listener, so nothing is left
             // using a closed socket.
             str.Close();
            client.Close();
             serv.Stop();
+            }
+			catch(Exception ex) { MessageBox.Show( ex.Message  );  }
 
         }
 
@@ -514,6 +518,8 @@ namespace clientserveur
                 portUdp= System.Convert.ToInt32(textBoxPortUdp.Text);
 
                 IPEndPoint newip = new IPEndPoint(IPAddress.Any, portUdp);
+                // A second start closes the socket of the first, which would otherwise keep the port.
+                if (newsock != null) newsock.Close();
                 newsock = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
                 // Binding to IPAddress.Any accepts datagrams sent to any local address on this
                 // port.
@@ -545,7 +551,11 @@ namespace clientserveur
 
 		private void buttonCloseUdp_Click(object sender, System.EventArgs e)
 		{
+            try
+			{
              newsock.Close();
+            }
+			catch(Exception ex) { MessageBox.Show( ex.Message  );  }
            
 		}
 
