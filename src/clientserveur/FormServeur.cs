@@ -533,12 +533,9 @@ namespace clientserveur
 
 			try
 			{
-                EndPoint remote;
                 // ReceiveFrom needs an endpoint of the same address family. The call below
                 // overwrites it with the sender's address.
-                IPEndPoint emetteur = new IPEndPoint(IPAddress.Any, 0);
-                remote = (EndPoint)(emetteur);
-                clientEmetteurEndPoint = remote;
+                clientEmetteurEndPoint = new IPEndPoint(IPAddress.Any, 0);
                 // This call blocks the window until one datagram arrives. The sender stored here
                 // is the only destination the reply button uses.
                 int recv = newsock.ReceiveFrom(requeteUdp, ref clientEmetteurEndPoint);//attente block recu premier messages
