@@ -576,8 +576,7 @@ namespace clientserveur
 
             try
             {
-                byte[] data= new byte[122];
-                data= Encoding.ASCII.GetBytes("DSCV\01");
+                byte[] data= Encoding.ASCII.GetBytes("DSCV\01");
                 // Without the broadcast option, sending to the broadcast address is refused by the
                 // socket.
                 socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Broadcast, true);
